@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
 using System.Security.Cryptography;
+using LormeDor.Front.CryptoMixin.DTOs;
 using MixinSdk;
 using MixinSdk.Bean;
+using Newtonsoft.Json;
 
 namespace LormeDor.Front.CryptoMixin.ApiClient
 {
@@ -46,6 +50,19 @@ namespace LormeDor.Front.CryptoMixin.ApiClient
             catch (Exception ex)
             {
                 return null;
+            }
+        }
+
+        // MixPay's result of the payment with this traceId to this payee; true once it is "success".
+        public static bool CheckPayment(int timeout, string traceId, string payeeId)
+        {
+            WebRequest request = WebRequest.Create($"{Properties.Settings.Default.MixPayApiUrl}/v1/payments_result?traceId={traceId}&payeeId={payeeId}");
+            request.Timeout = timeout * 1000;
+            using (WebResponse response = request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                PaymentResult result = JsonConvert.DeserializeObject<PaymentResult>(reader.ReadToEnd());
+                return result.Data?.Status == "success";
             }
         }
     }

@@ -34,6 +34,7 @@ namespace LormeDor.Front.CryptoMixin
         {
             PaymentProcessor paymentProcessor = new PaymentProcessor();
             _subs.Add(PluginContext.Operations.RegisterPaymentSystem(paymentProcessor, false));
+            _subs.Add(PluginContext.Operations.RegisterPaymentSystem(new PaymentProcessorMixPay(), false));
             
             PluginContext.Operations.AddNotificationMessage("Mixin plugin launched!", "CryptoMixinPlugin");
             string currency = GetCurrency();
@@ -50,7 +51,7 @@ namespace LormeDor.Front.CryptoMixin
 
             string l_oResponse = null;
 
-            WebResponse request = WebRequest.Create("https://currate.ru/api/?get=rates&pairs=AEDUSD&key=YOUR_API_KEY").GetResponse();
+            WebResponse request = WebRequest.Create(Properties.Settings.Default.CurrencyUrl).GetResponse();
             using (Stream responseStream = request.GetResponseStream())
             {
                 using (StreamReader reader = new StreamReader(responseStream))

@@ -96,5 +96,65 @@ namespace LormeDor.Front.CryptoMixin.Properties {
                 this["TimeOut"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("YOUR_PAYEE_ID")]
+        public string MixPayPayeeId {
+            get {
+                return ((string)(this["MixPayPayeeId"]));
+            }
+            set {
+                this["MixPayPayeeId"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("YOUR_SETTLEMENT_ASSET_ID")]
+        public string MixPaySettlementAssetId {
+            get {
+                return ((string)(this["MixPaySettlementAssetId"]));
+            }
+            set {
+                this["MixPaySettlementAssetId"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("YOUR_QUOTE_ASSET_ID")]
+        public string MixPayQuoteAssetId {
+            get {
+                return ((string)(this["MixPayQuoteAssetId"]));
+            }
+            set {
+                this["MixPayQuoteAssetId"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.mixpay.me")]
+        public string MixPayApiUrl {
+            get {
+                return ((string)(this["MixPayApiUrl"]));
+            }
+            set {
+                this["MixPayApiUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://currate.ru/api/?get=rates&pairs=AEDUSD&key=YOUR_API_KEY")]
+        public string CurrencyUrl {
+            get {
+                return ((string)(this["CurrencyUrl"]));
+            }
+            set {
+                this["CurrencyUrl"] = value;
+            }
+        }
     }
 }
