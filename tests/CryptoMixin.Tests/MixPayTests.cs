@@ -31,7 +31,7 @@ namespace CryptoMixin.Tests
         }
 
         [Fact]
-        public void PaymentPrintsThePayLinkAndEndsOnceTheCustomerPaid()
+        public async Task PaymentPrintsThePayLinkAndEndsOnceTheCustomerPaid()
         {
             Task<Exception> payment = Task.Run(() =>
             {
@@ -46,7 +46,7 @@ namespace CryptoMixin.Tests
             Assert.False(payment.IsCompleted);
 
             CustomerPays(link);
-            Assert.Null(payment.Result);
+            Assert.Null(await payment);
         }
 
         [Fact]
