@@ -24,14 +24,14 @@ namespace CryptoMixin.Tests
         }
 
         [Fact]
-        public void StartReportsAnUnreadableCurrencyFile()
+        public void StartReplacesAnOldCurrencyFileWithTheFetchedRate()
         {
-            File.WriteAllText(Path.Combine(dataFolder, "Currency.json"), "no rate here");
+            File.WriteAllText(Path.Combine(dataFolder, "Currency.json"), "{\"data\":{\"AEDUSD\":\"0.1111\"}}");
 
             plugin = host.StartPlugin();
 
-            Assert.Contains("Error from CryptoMixin: Error DeserializeObject Currency.json", Output);
-            Assert.Equal("no rate here", File.ReadAllText(Path.Combine(dataFolder, "Currency.json")));
+            Currency currency = JsonConvert.DeserializeObject<Currency>(File.ReadAllText(Path.Combine(dataFolder, "Currency.json")));
+            Assert.Equal(Server.Rates["AEDUSD"], currency.Data.AEDUSD);
         }
     }
 }

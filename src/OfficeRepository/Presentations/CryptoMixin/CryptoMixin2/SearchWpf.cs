@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -51,6 +52,8 @@ namespace LormeDor.Front.CryptoMixin
         public List<Asset> Asset;
         public static decimal OrderSum;
         public static string TraceId;
+        public static string AssetRef;
+        public static decimal Amount;
         public static bool Closewpf = false;
         public static bool Cancelwpf = false;
 
@@ -67,11 +70,11 @@ namespace LormeDor.Front.CryptoMixin
                 List<Asset> assets = (restClient.GetAssets());
                 Asset = assets;
 
-            });
+            }).Wait();
 
             while (Asset == null)
             {
-                Task.Delay(5);
+                Task.Delay(5).Wait();
             }
             for (int i = 0; i < Asset.Count; i++)
             {
@@ -102,6 +105,7 @@ namespace LormeDor.Front.CryptoMixin
             this.Close();
 
             string asset_ref = GetRef(btn.Content.ToString());
+            AssetRef = asset_ref;
             string trace = Guid.NewGuid().ToString();
             TraceId = trace;
             string currency_mixin = GetPrice(btn.Content.ToString());
@@ -116,9 +120,10 @@ namespace LormeDor.Front.CryptoMixin
                 currencyObject = JsonConvert.DeserializeObject<Currency>(sw.ReadToEnd());
 
             };
-            decimal currency = decimal.Parse(currencyObject.Data.AEDUSD);
+            decimal currency = decimal.Parse(currencyObject.Data.AEDUSD, CultureInfo.InvariantCulture);
             
-            decimal s = OrderSum * currency / decimal.Parse(currency_mixin.Replace(".", ","));
+            decimal s = OrderSum * currency / decimal.Parse(currency_mixin, CultureInfo.InvariantCulture);
+            Amount = s;
             PluginContext.Log.Info($"amount = {OrderSum}*{currency}/{currency_mixin} = {s}");
 
             string qr_text = "mixin://pay?recipient=YOUR_RECIPIENT_ID&asset=" + asset_ref + "&amount=" + s.ToString().Replace(",", ".") + "&trace=" + trace + "";

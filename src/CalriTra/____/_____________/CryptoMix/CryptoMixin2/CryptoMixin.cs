@@ -2,6 +2,7 @@ using Resto.Front.Api;
 using Resto.Front.Api.UI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Reactive.Disposables;
 using Resto.Front.Api.Attributes;
@@ -73,7 +74,7 @@ namespace LormeDor.Front.CryptoMixin
         private static void CurrencyJson(string currency)
         {
             string path = System.IO.Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "Currency.json");
-            if (!File.Exists(path))
+            if (currency != null)
             {
                 using (StreamWriter sw = new StreamWriter(path, false))
                 {
@@ -208,7 +209,7 @@ namespace LormeDor.Front.CryptoMixin
 
             while (dialog.CloseWpfValue() != true)
             {
-                Task.Delay(5);
+                Task.Delay(5).Wait();
 
 
                 if (dialog.CancelWpfValue() == true)
@@ -233,6 +234,10 @@ namespace LormeDor.Front.CryptoMixin
                     throw new TimeoutException();
                 }
 
+            }
+            if (transfer.asset_id != SearchWpf.AssetRef || decimal.Parse(transfer.amount, CultureInfo.InvariantCulture) < SearchWpf.Amount)
+            {
+                throw new InvalidOperationException("Transfer does not match the order");
             }
             PluginContext.Log.Info("transfer =" + transfer.memo);
             transfer = null;
