@@ -50,7 +50,7 @@ namespace LormeDor.Front.CryptoMixin
         public string GetCurrency()
         {
 
-            string l_oResponse = null;
+            string response = null;
 
             WebResponse request = WebRequest.Create(Properties.Settings.Default.CurrencyUrl).GetResponse();
             using (Stream responseStream = request.GetResponseStream())
@@ -60,8 +60,8 @@ namespace LormeDor.Front.CryptoMixin
                     string buff = "";
                     while ((buff = reader.ReadLine()) != null)
                     {
-                        l_oResponse = buff;
-                        return l_oResponse;
+                        response = buff;
+                        return response;
 
                     }
                 }
@@ -69,7 +69,7 @@ namespace LormeDor.Front.CryptoMixin
 
 
             request.Close();
-            return l_oResponse;
+            return response;
         }
         private static void CurrencyJson(string currency)
         {

@@ -273,7 +273,7 @@ namespace LormeDor.Front.CryptoMixin
             var timeout = Settings.Default.TimeOut;
 
 
-            var chechPeriod = 5;
+            var checkPeriod = 5;
 
             var traceId = orderId.ToString();
             var quoteAmount = sum.ToString().Replace(',', '.');
@@ -288,29 +288,29 @@ namespace LormeDor.Front.CryptoMixin
             }
 
             var waitingPeriod = 0;
-            var waitngIterations = timeout / chechPeriod;
+            var waitingIterations = timeout / checkPeriod;
 
             try
             {
                 while (true)
                 {
-                    if (ApiClient.Client.CheckPayment(chechPeriod, traceId, payeeId))
+                    if (ApiClient.Client.CheckPayment(checkPeriod, traceId, payeeId))
                     {
                         PluginContext.Log.Info($"Payment successful!");
                         break;
                     }
 
-                    Thread.Sleep(chechPeriod * 1000);
+                    Thread.Sleep(checkPeriod * 1000);
 
                     waitingPeriod++;
 
-                    if (waitingPeriod >= waitngIterations)
+                    if (waitingPeriod >= waitingIterations)
                     {
                         PluginContext.Log.Info($"Payment faield!");
                         throw new TimeoutException("Payment timed out");
 
                     }
-                    PluginContext.Log.Info($"Waiting {chechPeriod} seconds...");
+                    PluginContext.Log.Info($"Waiting {checkPeriod} seconds...");
 
                 }
             }

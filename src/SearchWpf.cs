@@ -26,17 +26,17 @@ namespace LormeDor.Front.CryptoMixin
 {
     internal class WPFNotify : INotifyPropertyChanged
     {
-        private List<Asset> yourCollection;
-        public List<Asset> YourCollection
+        private List<Asset> assets;
+        public List<Asset> Assets
         {
             get
             {
-                return yourCollection;
+                return assets;
             }
             set
             {
-                yourCollection = value;
-                OnPropertyChanged("YourCollection");
+                assets = value;
+                OnPropertyChanged("Assets");
             }
         }
         public event PropertyChangedEventHandler PropertyChanged;
@@ -49,7 +49,7 @@ namespace LormeDor.Front.CryptoMixin
 
     public partial class SearchWpf : Window
     {
-        public List<Asset> Asset;
+        public List<Asset> Assets;
         public static decimal OrderSum;
         public static string TraceId;
         public static string AssetRef;
@@ -68,24 +68,24 @@ namespace LormeDor.Front.CryptoMixin
             {
                 ApiClient.Client restClient = new ApiClient.Client();
                 List<Asset> assets = (restClient.GetAssets());
-                Asset = assets;
+                Assets = assets;
 
             }).Wait();
 
-            while (Asset == null)
+            while (Assets == null)
             {
                 Task.Delay(5).Wait();
             }
-            for (int i = 0; i < Asset.Count; i++)
+            for (int i = 0; i < Assets.Count; i++)
             {
-                Button colorChangingButton = new Button()
+                Button assetButton = new Button()
                 {
-                    Content = Asset[i].name,
+                    Content = Assets[i].name,
                     Background = Brushes.White,
                     Height= 45
                 };
-                colorChangingButton.Click += Button_ChooseClick;
-                stack.Children.Add(colorChangingButton);
+                assetButton.Click += Button_ChooseClick;
+                stack.Children.Add(assetButton);
                 CreateChequeJson();
             }
         }
@@ -108,23 +108,23 @@ namespace LormeDor.Front.CryptoMixin
             AssetRef = asset_ref;
             string trace = Guid.NewGuid().ToString();
             TraceId = trace;
-            string currency_mixin = GetPrice(btn.Content.ToString());
+            string price_usd = GetPrice(btn.Content.ToString());
 
 
             PluginContext.Log.Info("TraceId = " + TraceId);
 
             // берем курс валюты из документа
             Currency currencyObject;
-            using (StreamReader sw = new StreamReader(Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "Currency.json")))
+            using (StreamReader reader = new StreamReader(Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "Currency.json")))
             {
-                currencyObject = JsonConvert.DeserializeObject<Currency>(sw.ReadToEnd());
+                currencyObject = JsonConvert.DeserializeObject<Currency>(reader.ReadToEnd());
 
             };
             decimal currency = decimal.Parse(currencyObject.Data.AEDUSD, CultureInfo.InvariantCulture);
             
-            decimal s = OrderSum * currency / decimal.Parse(currency_mixin, CultureInfo.InvariantCulture);
+            decimal s = OrderSum * currency / decimal.Parse(price_usd, CultureInfo.InvariantCulture);
             Amount = s;
-            PluginContext.Log.Info($"amount = {OrderSum}*{currency}/{currency_mixin} = {s}");
+            PluginContext.Log.Info($"amount = {OrderSum}*{currency}/{price_usd} = {s}");
 
             string qr_text = "mixin://pay?recipient=YOUR_RECIPIENT_ID&asset=" + asset_ref + "&amount=" + s.ToString().Replace(",", ".") + "&trace=" + trace + "";
 
@@ -154,7 +154,7 @@ namespace LormeDor.Front.CryptoMixin
         public string GetRef(string assetName)
         {
             string assetReference = "";
-            foreach (Asset a in Asset)
+            foreach (Asset a in Assets)
             {
                 if (a.name == assetName)
                 {
@@ -170,7 +170,7 @@ namespace LormeDor.Front.CryptoMixin
 
         public string GetPrice(string assetName) {
             string price = "";
-            foreach (var a in Asset)
+            foreach (var a in Assets)
             {
                 if (a.name == assetName)
                 {
@@ -209,9 +209,9 @@ namespace LormeDor.Front.CryptoMixin
             try
             {
                 ChequeDTO chequeContent;
-                using (StreamReader sw = new StreamReader(System.IO.Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "ChequeContent.json")))
+                using (StreamReader reader = new StreamReader(System.IO.Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), "ChequeContent.json")))
                 {
-                    chequeContent = JsonConvert.DeserializeObject<ChequeDTO>(sw.ReadToEnd());
+                    chequeContent = JsonConvert.DeserializeObject<ChequeDTO>(reader.ReadToEnd());
 
                 };
                 List<XElement> xElements = new List<XElement>();
