@@ -33,8 +33,7 @@ namespace LormeDor.Front.CryptoMixin
         private readonly CompositeDisposable _subs = new CompositeDisposable();
         public CryptoMixinPlugin()
         {
-            PaymentProcessor paymentProcessor = new PaymentProcessor();
-            _subs.Add(PluginContext.Operations.RegisterPaymentSystem(paymentProcessor, false));
+            _subs.Add(PluginContext.Operations.RegisterPaymentSystem(new PaymentProcessor(), false));
             _subs.Add(PluginContext.Operations.RegisterPaymentSystem(new PaymentProcessorMixPay(), false));
             
             PluginContext.Operations.AddNotificationMessage("Mixin plugin launched!", "CryptoMixinPlugin");
@@ -194,7 +193,7 @@ namespace LormeDor.Front.CryptoMixin
         public void PaySilently(decimal sum, Guid orderId, Guid paymentTypeId, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IPaymentDataContext context)
         {
             ApiClient.Client restClient = new ApiClient.Client();
-            List<MixinSdk.Bean.Asset> assets = (restClient.GetAssets());
+            List<Asset> assets = restClient.GetAssets();
             PluginContext.Log.Info(assets.Count.ToString());
 
 

@@ -67,8 +67,7 @@ namespace LormeDor.Front.CryptoMixin
             Task.Run(() =>
             {
                 ApiClient.Client restClient = new ApiClient.Client();
-                List<Asset> assets = (restClient.GetAssets());
-                Assets = assets;
+                Assets = restClient.GetAssets();
 
             }).Wait();
 
@@ -104,10 +103,8 @@ namespace LormeDor.Front.CryptoMixin
 
             this.Close();
 
-            string asset_ref = GetRef(btn.Content.ToString());
-            AssetRef = asset_ref;
-            string trace = Guid.NewGuid().ToString();
-            TraceId = trace;
+            AssetRef = GetRef(btn.Content.ToString());
+            TraceId = Guid.NewGuid().ToString();
             string price_usd = GetPrice(btn.Content.ToString());
 
 
@@ -122,11 +119,10 @@ namespace LormeDor.Front.CryptoMixin
             };
             decimal currency = decimal.Parse(currencyObject.Data.AEDUSD, CultureInfo.InvariantCulture);
             
-            decimal s = OrderSum * currency / decimal.Parse(price_usd, CultureInfo.InvariantCulture);
-            Amount = s;
-            PluginContext.Log.Info($"amount = {OrderSum}*{currency}/{price_usd} = {s}");
+            Amount = OrderSum * currency / decimal.Parse(price_usd, CultureInfo.InvariantCulture);
+            PluginContext.Log.Info($"amount = {OrderSum}*{currency}/{price_usd} = {Amount}");
 
-            string qr_text = "mixin://pay?recipient=YOUR_RECIPIENT_ID&asset=" + asset_ref + "&amount=" + s.ToString().Replace(",", ".") + "&trace=" + trace + "";
+            string qr_text = "mixin://pay?recipient=YOUR_RECIPIENT_ID&asset=" + AssetRef + "&amount=" + Amount.ToString().Replace(",", ".") + "&trace=" + TraceId + "";
 
             PluginContext.Log.Info(qr_text);
 
